@@ -1,0 +1,8 @@
+public enum BUILDING_TYPE
+{
+    FARM,
+    HOUSE,
+    SHOP,
+    ALTAR,
+    DESTROYED
+}

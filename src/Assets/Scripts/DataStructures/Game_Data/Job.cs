@@ -1,0 +1,11 @@
+public enum JOB_TYPE
+{
+    TEND_FARM,
+    TEND_SHOP,
+    BUILD_FARM,
+    BUILD_SHOP,
+    BUILD_HOUSE,
+    UPGRADE,
+    WITNESS_RITUAL,
+    DEMOLISH
+}

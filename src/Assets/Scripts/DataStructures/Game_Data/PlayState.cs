@@ -1,0 +1,8 @@
+public enum PLAY_STATE
+{
+    NORMAL,
+    PLACING_BUILDING,
+    BUYING_VILAGER,
+    SMITE,
+    SACRIFICING
+}

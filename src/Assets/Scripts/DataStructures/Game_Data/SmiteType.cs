@@ -1,0 +1,6 @@
+public enum SMITE_TYPE
+{
+    FIRE,
+    FLOOD,
+    LOCUST
+}

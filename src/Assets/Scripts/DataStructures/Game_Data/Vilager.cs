@@ -1,0 +1,5 @@
+public enum WORK_TYPE {
+    FARMER,
+    SHOPKEEPER,
+    BUILDER
+}
