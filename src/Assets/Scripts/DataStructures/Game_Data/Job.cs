@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public enum JOB_TYPE
 {
     TEND_FARM,
@@ -8,4 +10,19 @@ public enum JOB_TYPE
     UPGRADE,
     WITNESS_RITUAL,
     DEMOLISH
+}
+
+public class Job
+{
+	public JOB_TYPE job_type;
+	public Vector3 goal_point;
+
+	public Building job_building;
+	public Building finished_building; //what an upgrade turns into
+
+	public float job_timer;
+
+	public int max_people;
+	public Person[] assigned_people;
+	public int assigned_count;
 }
