@@ -110,7 +110,7 @@ public class JobTests
 		Buy("Builder", "Farmer", "Merchant");
 		Play("press PlaceFarm", "click 9 3", "press PlaceShop", "click -9 3", "wait 60");
 		int food = tm.total_food, gold = tm.total_money;
-		while (tm.total_food == food || tm.total_money == gold)
+		for (int i = 0; i < 200 && (tm.total_food == food || tm.total_money == gold); i++)
 			Play("wait 0.1");
 		Assert.Equal(food + Worker(WORK_TYPE.FARMER).skill * 3, tm.total_food);
 		Assert.Equal(gold + Worker(WORK_TYPE.SHOPKEEPER).skill, tm.total_money);
