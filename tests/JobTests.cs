@@ -226,14 +226,14 @@ public class JobTests
 		tm.sacrifice_timer = 0;
 		Play("wait 0.1");
 		Person builder = tm.people[0], farmer = tm.people[1];
-		tm.piety_demand = 10;
+		tm.piety_demand = 1;
 		tm.charity_demand = 10;
 		tm.work_demand = 30;
-		tm.god_happiness = 0.5f;
-		int met = System.Math.Min(10, builder.piety + farmer.piety) + System.Math.Min(10, builder.charity + farmer.charity) + builder.work_ethic + farmer.work_ethic;
+		tm.god_happiness = 0.6f;
+		int charity = builder.charity + farmer.charity, work = builder.work_ethic + farmer.work_ethic;
 		Play("tick 0", "tick 1", "press Sacrifice", "wait 12");
-		Assert.Equal((System.Math.Max(0, 10 - builder.piety - farmer.piety), 30 - builder.work_ethic - farmer.work_ethic), (tm.piety_demand, tm.work_demand));
-		Assert.Equal(0.5f + met / 50f * 0.5f, tm.god_happiness, 0.01f);
+		Assert.Equal((0, System.Math.Max(0, 10 - charity), 30 - work), (tm.piety_demand, tm.charity_demand, tm.work_demand));
+		Assert.Equal(0.6f + (1 + System.Math.Min(10, charity) + work) / 41f * 0.4f, tm.god_happiness, 0.01f);
 	}
 
 	[Fact]
