@@ -33,6 +33,15 @@ public class JobTests
 		Play("click 20 20", "wait 1");
 	}
 
+	// three villagers before the sacrifice panel
+	void Sacrificing()
+	{
+		Load();
+		Buy("Builder", "Farmer", "Merchant");
+		tm.sacrifice_timer = 0;
+		Play("wait 0.1");
+	}
+
 	Building At(float x, float z) => tm.buildings.Find(b => b.transform.position == new Vector3(x, 0, z));
 
 	Person Worker(WORK_TYPE type) => tm.people.Find(p => p.work_type == type);
@@ -200,10 +209,7 @@ public class JobTests
 	[Fact]
 	public void SacrificeCarriesTheChosenToTheAltar()
 	{
-		Load();
-		Buy("Builder", "Farmer", "Merchant");
-		tm.sacrifice_timer = 0;
-		Play("wait 0.1");
+		Sacrificing();
 		Assert.True(tm.gong.isPlaying && tm.sacrifice_panel.activeSelf);
 		Assert.StartsWith("God Demands\n", tm.sacrifice_panel.transform.FindChild("DemandsText").GetComponent<Text>().text);
 		Transform row = tm.sacrifice_entries[2].transform;
@@ -221,10 +227,7 @@ public class JobTests
 	[Fact]
 	public void SacrificesMeetTheDemandsAndPleaseGod()
 	{
-		Load();
-		Buy("Builder", "Farmer", "Merchant");
-		tm.sacrifice_timer = 0;
-		Play("wait 0.1");
+		Sacrificing();
 		Person builder = tm.people[0], farmer = tm.people[1];
 		tm.piety_demand = 1;
 		tm.charity_demand = 10;
