@@ -110,7 +110,6 @@ public static class Host
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string command = words.Length > 0 ? words[0] : "";
 		float[] numbers = Array.ConvertAll(words[1..], w => float.TryParse(w, out float f) ? f : float.NaN);
-		MethodInfo button = words.Length == 2 ? typeof(TownManager).GetMethod(words[1], Type.EmptyTypes) : null;
 		if (command == "wait" && numbers.Length == 1 && numbers[0] >= 0)
 			Frames(numbers[0]);
 		else if (command == "click" && numbers.Length == 2 && !float.IsNaN(numbers[0] + numbers[1]))
@@ -129,7 +128,8 @@ public static class Host
 			Input.mouseScrollDelta = new Vector2(0, numbers[0]);
 			Frames(0.1f);
 		}
-		else if (command == "press" && button != null && button.DeclaringType == typeof(TownManager))
+		else if (command == "press" && words.Length == 2 && typeof(TownManager).GetMethod(words[1], Type.EmptyTypes) is MethodInfo button
+			&& button.DeclaringType == typeof(TownManager))
 		{
 			button.Invoke(tm, null);
 			Frames(0.1f);

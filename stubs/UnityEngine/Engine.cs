@@ -211,21 +211,21 @@ namespace UnityEngine
 		public static Camera main => FindObjectOfType<Camera>();
 
 		float UnitsPerPixel => orthographicSize * 2 / Screen.currentResolution.height;
+		Vector3 Right => transform.rotation * new Vector3(1, 0, 0);
+		Vector3 Up => transform.rotation * Vector3.up;
 
 		// orthographic: x and y in pixels from the lower left, z the depth along the view
 		public Vector3 WorldToScreenPoint(Vector3 point)
 		{
 			Vector3 diff = point - transform.position;
-			Quaternion r = transform.rotation;
-			return new Vector3(Screen.currentResolution.width / 2f + Vector3.Dot(diff, r * new Vector3(1, 0, 0)) / UnitsPerPixel,
-				Screen.currentResolution.height / 2f + Vector3.Dot(diff, r * Vector3.up) / UnitsPerPixel,
+			return new Vector3(Screen.currentResolution.width / 2f + Vector3.Dot(diff, Right) / UnitsPerPixel,
+				Screen.currentResolution.height / 2f + Vector3.Dot(diff, Up) / UnitsPerPixel,
 				Vector3.Dot(diff, transform.forward));
 		}
 		public Ray ScreenPointToRay(Vector3 screen)
 		{
-			Quaternion r = transform.rotation;
-			Vector3 origin = transform.position + r * new Vector3(1, 0, 0) * ((screen.x - Screen.currentResolution.width / 2f) * UnitsPerPixel)
-				+ r * Vector3.up * ((screen.y - Screen.currentResolution.height / 2f) * UnitsPerPixel);
+			Vector3 origin = transform.position + Right * ((screen.x - Screen.currentResolution.width / 2f) * UnitsPerPixel)
+				+ Up * ((screen.y - Screen.currentResolution.height / 2f) * UnitsPerPixel);
 			return new Ray(origin, transform.forward);
 		}
 	}
