@@ -109,7 +109,7 @@ public static class Host
 	{
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string command = words.Length > 0 ? words[0] : "";
-		float[] numbers = Array.ConvertAll(words[1..], w => float.TryParse(w, out float f) ? f : float.NaN);
+		float[] numbers = Array.ConvertAll(words[Math.Min(1, words.Length)..], w => float.TryParse(w, out float f) ? f : float.NaN);
 		if (command == "wait" && numbers.Length == 1 && numbers[0] >= 0)
 			Frames(numbers[0]);
 		else if (command == "click" && numbers.Length == 2 && !float.IsNaN(numbers[0] + numbers[1]))

@@ -51,6 +51,7 @@ public class JobTests
 	{
 		Load();
 		Buy("Builder");
+		Play(" "); // a blank line is only unreadable
 		Assert.Equal("Food: 20", tm.food_label.text);
 		Assert.Equal("Gold: 500", tm.money_label.text);
 		Assert.Equal("Population: 1 / 4", tm.population_label.text);
