@@ -369,15 +369,15 @@ public class TownManager : MonoBehaviour {
 				}
 
 				//gather information.
-				Transform body_part = Camera.main.transform;
+				Transform camera_transform = Camera.main.transform;
 				Plane ground_plane = new Plane(Vector3.up, 0);
 				
-				var ray = new Ray(body_part.position, body_part.forward);
+				var ray = new Ray(camera_transform.position, camera_transform.forward);
 				
 				float enter = 0f;
 				ground_plane.Raycast(ray, out enter);
 				
-				Vector3 diff = body_part.position - ray.GetPoint(enter);
+				Vector3 diff = camera_transform.position - ray.GetPoint(enter);
 
 
 
@@ -410,10 +410,10 @@ public class TownManager : MonoBehaviour {
 
 
 					int dumb_i = i;
-					kill_seq.Append(body_part.DOMove(people_to_kill[i].transform.position + diff, 2));
+					kill_seq.Append(camera_transform.DOMove(people_to_kill[i].transform.position + diff, 2));
 					kill_seq.Append(people_to_kill[i].transform.DOMoveY(3, 1));
 					kill_seq.Append(people_to_kill [i].transform.DOMove (new Vector3 (0,3,0), 1));
-					kill_seq.Insert (i * 4.8f + 3, body_part.DOMove (new Vector3 (0, 3, 0) + diff, 1));
+					kill_seq.Insert (i * 4.8f + 3, camera_transform.DOMove (new Vector3 (0, 3, 0) + diff, 1));
 
 					kill_seq.AppendCallback(() => {
 						splat.Play ();
