@@ -403,9 +403,9 @@ public class TownManager : MonoBehaviour {
 
 					int new_demand = piety_demand + charity_demand + work_demand;
 
-					int percent_filled = total_demand - new_demand;
+					int demand_filled = total_demand - new_demand;
 
-					float percent = total_demand > 0 ? (float)percent_filled / (float)total_demand : 0f;
+					float percent = total_demand > 0 ? (float)demand_filled / total_demand : 0f;
 
 
 
