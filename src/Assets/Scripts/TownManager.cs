@@ -284,15 +284,15 @@ public class TownManager : MonoBehaviour {
 				RaycastHit ray_data;
 				if (Physics.Raycast (ray, out ray_data)) 
 				{
-					Building house_script = ray_data.collider.gameObject.GetComponent<Building>();
+					Building building_script = ray_data.collider.gameObject.GetComponent<Building>();
 				
-					if (house_script != null && house_script.level != 0) 
+					if (building_script != null && building_script.level != 0) 
 					{
-						buy_house = house_script; 
-						upgrade_button.GetChild (0).GetComponent<Text> ().text = "Upgrade (" + house_script.upgrade_cost + ")";
+						buy_house = building_script; 
+						upgrade_button.GetChild (0).GetComponent<Text> ().text = "Upgrade (" + building_script.upgrade_cost + ")";
 						
 						current_state = PLAY_STATE.BUYING_VILAGER;
-						if (house_script.type == BUILDING_TYPE.HOUSE) {
+						if (building_script.type == BUILDING_TYPE.HOUSE) {
 							buy_buttons.position = Camera.main.WorldToScreenPoint (buy_house.transform.position) + Vector3.up * 1 / unit_per_pixel;
 							buy_buttons.localScale = Vector3.zero;
 							buy_buttons.DOScale (1, 0.5f).SetEase (Ease.OutCubic);
@@ -503,17 +503,17 @@ public class TownManager : MonoBehaviour {
 							GameObject placed_object = (GameObject)Instantiate (hot_prefab, point, Quaternion.identity);
 							hot_prefab = null;
 							current_state = PLAY_STATE.NORMAL;
-							Building house_script = placed_object.GetComponent<Building> ();
+							Building building_script = placed_object.GetComponent<Building> ();
 						
-							if (house_script != null) {
-								house_script.type = placing_type;
+							if (building_script != null) {
+								building_script.type = placing_type;
 
 								//generate jobs
 
 								Job job_script = new Job ();
 								job_script.goal_point = point;
-								job_script.job_building = house_script;
-								house_script.related_job = job_script;
+								job_script.job_building = building_script;
+								building_script.related_job = job_script;
 
 								switch (placing_type) {
 									case BUILDING_TYPE.FARM:
