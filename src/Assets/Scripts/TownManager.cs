@@ -147,8 +147,7 @@ public class TownManager : MonoBehaviour {
 
 	int GetFreeHeadCount()
 	{
-		int free = GetMaxHeadCount() - people.Count;
-		return free;
+		return GetMaxHeadCount() - people.Count;
 
 	}
 
@@ -617,7 +616,7 @@ public class TownManager : MonoBehaviour {
 				case JOB_TYPE.BUILD_HOUSE:
 					
 					Destroy (job.job_building.gameObject);
-					GameObject house = (GameObject)Instantiate(house_prefab, job.goal_point, Quaternion.identity);
+					Instantiate(house_prefab, job.goal_point, Quaternion.identity);
 					break;
 				
 				case JOB_TYPE.UPGRADE:
