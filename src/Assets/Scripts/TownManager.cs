@@ -533,7 +533,7 @@ public class TownManager : MonoBehaviour {
 								job_script.job_timer = 15; 
 
 								job_script.max_people = 4;
-								job_script.assigned_people = new Person[4];
+								job_script.assigned_people = new Person[job_script.max_people];
 							
 							
 								current_jobs.Add (job_script);
@@ -584,7 +584,7 @@ public class TownManager : MonoBehaviour {
 					farm_job.job_type = JOB_TYPE.TEND_FARM;
 					farm_job.job_timer = 1;
 					farm_job.max_people = 4;
-					farm_job.assigned_people = new Person[4];
+					farm_job.assigned_people = new Person[farm_job.max_people];
 
 					farm_script.related_job = farm_job;
 
@@ -605,7 +605,7 @@ public class TownManager : MonoBehaviour {
 					shop_job.job_type = JOB_TYPE.TEND_SHOP;
 					shop_job.job_timer = 1;
 					shop_job.max_people = 4;
-					shop_job.assigned_people = new Person[4];
+					shop_job.assigned_people = new Person[shop_job.max_people];
 					
 					shop_script.related_job = shop_job;
 					
@@ -644,7 +644,7 @@ public class TownManager : MonoBehaviour {
 							break;
 						}
 						upgrade_job.max_people = 4;
-						upgrade_job.assigned_people = new Person[4];
+						upgrade_job.assigned_people = new Person[upgrade_job.max_people];
 						instance_script.related_job = upgrade_job;
 
 						current_jobs.Add(upgrade_job);
@@ -1032,7 +1032,7 @@ public class TownManager : MonoBehaviour {
 			new_Job.job_timer = 15;
 		
 			new_Job.max_people = 4;
-			new_Job.assigned_people = new Person[4];
+			new_Job.assigned_people = new Person[new_Job.max_people];
 		
 		
 			upgrade_script.related_job = new_Job;
